@@ -30,12 +30,11 @@ public class ChatGUI : MonoBehaviour {
 		if(Network.peerType == NetworkPeerType.Disconnected) {
 			entering = false;
 		}
-		// RemoveElements shifts later messages down, so the element that moves into index x is
-		// skipped this frame.
 		for(int x = 0; x < ChatBuffer.Length; x++) {
 			ChatBuffer[x].time -= Time.deltaTime;
 			if(ChatBuffer[x].time <= 0) {
 				RemoveElements(x);
+				x--;
 			}
 		}
 	}
@@ -54,6 +53,15 @@ public class ChatGUI : MonoBehaviour {
 			newChat = "";
 		}
 		
+	}
+	
+	[RPC]
+	private void SendChat(string message, float r, float g, float b) {
+		ChatMessage newMessage = new ChatMessage();
+		newMessage.message = message;
+		newMessage.colour = new Color(r, g, b, 1);
+		newMessage.time = 20;
+		AddElements(newMessage);
 	}
 	
 	/// <summary>

@@ -35,10 +35,12 @@ public class CorpseDetection : MonoBehaviour {
 		float AvgY = 0;
 		float AvgZ = 0;
 		Vector3 AvgPos = Vector3.zero;
+		int count = 0;
 		foreach(Transform child in children) {
 			// Pieces destroyed by their timers become null and are skipped.
 			if(child==null)
 				continue;
+			count++;
 			AvgX += child.position.x;
 			AvgY += child.position.y;
 			AvgZ += child.position.z;
@@ -48,9 +50,7 @@ public class CorpseDetection : MonoBehaviour {
 		}
 		else {
 			AvgPos = new Vector3(AvgX, AvgY, AvgZ);
-			// Divides by the original count, including destroyed pieces, so the mean is pulled
-			// toward the origin as pieces vanish.
-			AvgPos = AvgPos / children.Length;
+			AvgPos = AvgPos / count;
 		}
 		if(AvgPos == Vector3.zero) {
 			return transform.position;

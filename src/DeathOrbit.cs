@@ -44,7 +44,7 @@ public class DeathOrbit : MonoBehaviour {
 			
 			Quaternion rotation = Quaternion.Euler(y,x,0);
 			// The offset lies along the rotated back axis, so the camera sits behind the target
-			// and faces it. At 50°/s and 10 units/s, after 2 s it has turned 100° and sits 10
+			// and faces it. At 50°/s and 10 units/s, after 2 s it has turned 100° and sits 20
 			// units farther out.
 			Vector3 position = rotation * new Vector3(0.0f, 0.0f, -distance) + target.position;
 			

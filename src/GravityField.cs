@@ -19,10 +19,10 @@ public class GravityField : MonoBehaviour {
 	private void OnTriggerEnter(Collider other) {
 
 		if(other.attachedRigidbody) {
-			// Removal inside the loop skips the element that shifts into index x.
 			for(int x = 0; x < Gravitised.Length; x++) {
 				if(Gravitised[x] == other.attachedRigidbody) {
 					RemoveElements(x);
+					x--;
 				}
 			}
 		}
@@ -34,6 +34,7 @@ public class GravityField : MonoBehaviour {
 		for(int x = 0; x < Gravitised.Length; x++) {
 			if(Gravitised[x] == null) {
 				RemoveElements(x);
+				x--;
 			}
 			else {
 				// Acceleration toward the world origin rises with distance: at 100 units away it

@@ -40,6 +40,7 @@ public class RadarGui : MonoBehaviour {
 			if(threatTimers[i] <= 0)
 			{
 				RemoveElements(i);
+				i--;
 			}
 		}
 	}
