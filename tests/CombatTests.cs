@@ -21,8 +21,8 @@ public class CombatTests : Play {
 		Frames(1);
 		Vector3 spin = ship.rigidbody.angularVelocity;
 		// Left of centre yaws about -up, above it pitches about +right.
-		Assert.True(Vector3.Dot(spin, ship.transform.up) < 0);
-		Assert.True(Vector3.Dot(spin, ship.transform.rotation * Vector3.right) > 0);
+		Assert.True(Vector3.Angle(spin, ship.transform.up) > 90);
+		Assert.True(Vector3.Angle(spin, ship.transform.rotation * Vector3.right) < 90);
 		Assert.False(Shows("Tracking"));
 	}
 
@@ -42,7 +42,7 @@ public class CombatTests : Play {
 	public void HorizontalRollsAndAlignSlowsTheSpin() {
 		Input.SetAxis("Horizontal", 1);
 		Frames(10);
-		Assert.True(Vector3.Dot(ship.rigidbody.angularVelocity, ship.transform.forward) > 0);
+		Assert.Equal(0, Vector3.Angle(ship.rigidbody.angularVelocity, ship.transform.forward), 1);
 		Input.SetAxis("Horizontal", 0);
 		float spin = ship.rigidbody.angularVelocity.magnitude;
 		Input.Press("Align");

@@ -4,14 +4,14 @@ using Xunit;
 
 public class WorldTests : Play {
 	[Fact]
-	public void AtZeroHPAnAsteroidIsDestroyedAndACrashCostsBothATenth() {
+	public void ACrashCostsATenthOfTheSpeedAndAtZeroHPAsteroidAndTargetAreDestroyed() {
 		GameObject asteroid = Spawn(Scene.asteroid, new Vector3(0, 500, 250));
-		asteroid.rigidbody.velocity = new Vector3(0, 0, -600);
+		ShotListener target = Scene.target.GetComponent<ShotListener>();
+		asteroid.rigidbody.velocity = new Vector3(0, 0, -1000);
 		Frames(5);
-		Assert.Contains("Object destroyed", log.ToString());
-		Assert.True(asteroid == null);
-		Assert.Equal(40, HP(Scene.target), 3);
-		Assert.True(Scene.target != null);
+		Assert.Equal(0, target.HP, 3);
+		Assert.Equal(2, log.ToString().Split("Object destroyed").Length - 1);
+		Assert.True(asteroid == null && Scene.target == null);
 	}
 
 	[Fact]
@@ -72,8 +72,11 @@ public class WorldTests : Play {
 		Transform eye = Camera.main.transform;
 		GameObject other = Other("Bob", eye.position + eye.forward * 300, Quaternion.LookRotation(eye.forward));
 		NetworkPlayer owner = other.networkView.owner;
-		other.networkView.RPC("ShootWeapon", RPCMode.Server, Network.AllocateViewID(owner), 1);
-		Frames(50);
+		other.networkView.RPC("ShootWeapon", RPCMode.Server, Network.AllocateViewID(owner), 0);
+		Frames(2);
+		// The laser's owner destroys it; here that arrives as a destroy.
+		Object.Destroy(Named("Laser(Clone)")[0]);
+		Frames(48);
 		other.networkView.RPC("ShootWeapon", RPCMode.Server, Network.AllocateViewID(owner), 1);
 		Frames(75);
 		Assert.True(Shows("WARNING!!!"));

@@ -10,10 +10,10 @@ using System.Reflection;
 using System.Threading;
 
 namespace UnityEngine {
-	public enum RPCMode { Server, Others, OthersBuffered, All, AllBuffered }
-	public enum NetworkPeerType { Disconnected, Server, Client, Connecting }
+	public enum RPCMode { Server, All, AllBuffered }
+	public enum NetworkPeerType { Disconnected, Server, Client }
 	public enum NetworkConnectionError { NoError, ConnectionFailed, AlreadyConnectedToServer, CreateSocketOrThreadFailure, EmptyConnectTarget, IncorrectParameters }
-	public enum ConnectionTesterStatus { Error = -2, Undetermined = -1, PublicIPIsConnectable = 2 }
+	public enum ConnectionTesterStatus { Undetermined }
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public class RPC : Attribute { }
@@ -78,7 +78,7 @@ namespace UnityEngine {
 
 		/// <summary>Runs the [RPC] method of that name on this object's behaviours, in every mode; buffered modes keep the call too.</summary>
 		public void RPC(string name, RPCMode mode, params object[] args) {
-			if(mode == RPCMode.AllBuffered || mode == RPCMode.OthersBuffered) Network.buffered.Add(new KeyValuePair<NetworkView, string>(this, name));
+			if(mode == RPCMode.AllBuffered) Network.buffered.Add(new KeyValuePair<NetworkView, string>(this, name));
 			bool found = false;
 			foreach(Component c in gameObject.components.ToArray()) {
 				MonoBehaviour b = c as MonoBehaviour;

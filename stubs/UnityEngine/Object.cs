@@ -9,8 +9,8 @@ namespace UnityEngine {
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute {
-		public Type m_Type0;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		internal Type type;
+		public RequireComponent(Type requiredComponent) { type = requiredComponent; }
 	}
 
 	public class Object {
@@ -112,7 +112,7 @@ namespace UnityEngine {
 
 		Component AddComponent(Type type) {
 			foreach(RequireComponent need in type.GetCustomAttributes(typeof(RequireComponent), true)) {
-				if(GetComponent(need.m_Type0) == null) AddComponent(need.m_Type0);
+				if(GetComponent(need.type) == null) AddComponent(need.type);
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
