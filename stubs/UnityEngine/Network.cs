@@ -87,6 +87,7 @@ namespace UnityEngine {
 					if(m.Name == name && m.IsDefined(typeof(RPC), false)) {
 						found = true;
 						Engine.Call(b, name, args);
+						break;
 					}
 				}
 			}
