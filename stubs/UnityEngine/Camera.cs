@@ -11,8 +11,8 @@ namespace UnityEngine {
 
 		/// <summary>The first camera in the scene tagged "MainCamera".</summary>
 		public static Camera main { get {
-			foreach(GameObject g in Engine.objects) {
-				Camera c = g.inScene && g.tag == "MainCamera" ? g.GetComponent<Camera>() : null;
+			foreach(GameObject g in Engine.scene) {
+				Camera c = g.tag == "MainCamera" ? g.GetComponent<Camera>() : null;
 				if(c != null) return c;
 			}
 			return null;

@@ -90,8 +90,7 @@ namespace UnityEngine {
 
 		internal static List<MonoBehaviour> Behaviours(bool startedOnly) {
 			List<MonoBehaviour> all = new List<MonoBehaviour>();
-			foreach(GameObject g in objects.ToArray()) {
-				if(!g.inScene) continue;
+			foreach(GameObject g in scene) {
 				foreach(Component c in g.components) {
 					if(c is MonoBehaviour && (!startedOnly || ((MonoBehaviour)c).started)) all.Add((MonoBehaviour)c);
 				}
@@ -106,7 +105,7 @@ namespace UnityEngine {
 			}
 		}
 
-		static MethodInfo[] Methods(Type type, string name) {
+		internal static MethodInfo[] Methods(Type type, string name) {
 			MethodInfo[] found;
 			if(!methods.TryGetValue(type.FullName + "." + name, out found)) {
 				List<MethodInfo> list = new List<MethodInfo>();

@@ -83,8 +83,8 @@ namespace UnityEngine {
 			foreach(Component c in gameObject.components.ToArray()) {
 				MonoBehaviour b = c as MonoBehaviour;
 				if(b == null) continue;
-				foreach(MethodInfo m in b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-					if(m.Name == name && m.IsDefined(typeof(RPC), false)) {
+				foreach(MethodInfo m in Engine.Methods(b.GetType(), name)) {
+					if(m.IsDefined(typeof(RPC), false)) {
 						found = true;
 						Engine.Call(b, name, args);
 						break;
@@ -189,8 +189,8 @@ namespace UnityEngine {
 		public static void Destroy(GameObject gameObject) { Object.Destroy(gameObject); }
 
 		public static void DestroyPlayerObjects(NetworkPlayer playerID) {
-			foreach(GameObject g in Engine.objects.ToArray()) {
-				NetworkView view = g.inScene ? g.networkView : null;
+			foreach(GameObject g in Engine.scene) {
+				NetworkView view = g.networkView;
 				if(view != null && view.viewID != NetworkViewID.unassigned && view.owner == playerID) Object.Destroy(g);
 			}
 		}

@@ -148,7 +148,7 @@ namespace UnityEngine {
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag) {
-			return Engine.objects.FindAll(g => g.inScene && g.tag == tag).ToArray();
+			return Array.FindAll(Engine.scene, g => g.tag == tag);
 		}
 
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }

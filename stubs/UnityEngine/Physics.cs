@@ -98,8 +98,8 @@ namespace UnityEngine {
 
 		static List<SphereCollider> Spheres() {
 			List<SphereCollider> all = new List<SphereCollider>();
-			foreach(GameObject g in Engine.objects) {
-				if(g.inScene) all.AddRange(Array.ConvertAll(g.components.FindAll(c => c is SphereCollider).ToArray(), c => (SphereCollider)c));
+			foreach(GameObject g in Engine.scene) {
+				all.AddRange(Array.ConvertAll(g.components.FindAll(c => c is SphereCollider).ToArray(), c => (SphereCollider)c));
 			}
 			return all;
 		}
@@ -108,8 +108,8 @@ namespace UnityEngine {
 
 		/// <summary>Moves the bodies, then compares each pair of spheres with a body on at least one side.</summary>
 		internal static void Step() {
-			foreach(GameObject g in Engine.objects.ToArray()) {
-				Rigidbody r = g.inScene ? g.rigidbody : null;
+			foreach(GameObject g in Engine.scene) {
+				Rigidbody r = g.rigidbody;
 				if(r != null) Engine.Run(() => r.Step(Time.deltaTime));
 			}
 			List<SphereCollider> spheres = Spheres();
