@@ -74,19 +74,22 @@ public class PlayerController : MonoBehaviour {
 	void FixedUpdate () {
 		if(Input.GetButton("Fire1"))
 		{
-			// Only the owner asks the server to fire. The view ID is allocated on the owner's
+			// Only the owner asks every peer to fire. The view ID is allocated on the owner's
 			// side.
 			if(networkView.isMine)
 			{
 				if(CanShoot)
 				{
 					NetworkViewID newID = Network.AllocateViewID();
-					networkView.RPC("ShootWeapon", RPCMode.Server, newID, currentWeapon);
+					networkView.RPC("ShootWeapon", RPCMode.All, newID, currentWeapon);
 				}
 			}
 		}
 		
-		MoveByInput();
+		if(networkView.isMine)
+		{
+			MoveByInput();
+		}
 	}
 	
 	void Update () {
@@ -142,7 +145,7 @@ public class PlayerController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Hit damage is applied on the server, not where the hit was seen.
+	/// Hit damage is applied on every copy, not only where the hit was seen.
 	/// </summary>
 	void Damage(HelperClasses.BeamHelper info)
 	{
@@ -150,7 +153,7 @@ public class PlayerController : MonoBehaviour {
 		float impact = info.impact;
 		Vector3 point = info.point;
 		Vector3 angle = info.angle;
-		networkView.RPC("NetDamage", RPCMode.Server, damage, impact, point, angle);
+		networkView.RPC("NetDamage", RPCMode.All, damage, impact, point, angle);
 	}
 
 	[RPC]	
@@ -165,7 +168,7 @@ public class PlayerController : MonoBehaviour {
 			{
 				if(networkView.isMine)
 				{
-					networkView.RPC("KillThis", RPCMode.Server);
+					networkView.RPC("KillThis", RPCMode.All);
 				}
 			}
 			Debug.Log("AAARRRRRRGH!");
@@ -184,7 +187,7 @@ public class PlayerController : MonoBehaviour {
 		{
 			if(!isDead)
 			{
-				networkView.RPC("KillThis", RPCMode.Server);
+				networkView.RPC("KillThis", RPCMode.All);
 			}
 			Debug.Log("AAARRRRRRGH!");
 		}
@@ -219,10 +222,10 @@ public class PlayerController : MonoBehaviour {
 		}
 		if(networkView.isMine)
 		{
-			// RemoveRPCs comes after the destroy and clears the owner's buffered calls, including
+			// RemoveRPCs comes after the destroy and clears this ship's buffered calls, including
 			// SetUpRPC.
 			Network.Destroy(this.gameObject);
-	           Network.RemoveRPCs(networkView.owner);
+	           Network.RemoveRPCs(networkView.viewID);
 		}
 		yield return new WaitForFixedUpdate();
 	}

@@ -53,7 +53,7 @@ public class ShotListener : MonoBehaviour {
 		isDead = true;
 		if(networkView.isMine) {
 			Network.Destroy(gameObject);
-			Network.RemoveRPCs(networkView.owner,networkView.group);
+			Network.RemoveRPCs(networkView.viewID);
 		}
 		
 		yield return new WaitForFixedUpdate();

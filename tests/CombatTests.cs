@@ -16,7 +16,8 @@ public class CombatTests : Play {
 	}
 
 	[Fact]
-	public void TheMousePastTheDeadZoneTurnsTheShip() {
+	public void TheMousePastTheDeadZoneTurnsTheShipButNotAnotherPlayers() {
+		GameObject other = Other("Bob", new Vector3(0, 500, 100), Quaternion.identity);
 		Input.MoveMouse(300, 200);
 		Frames(1);
 		Vector3 spin = ship.rigidbody.angularVelocity;
@@ -24,6 +25,7 @@ public class CombatTests : Play {
 		Assert.True(Vector3.Angle(spin, ship.transform.up) > 90);
 		Assert.True(Vector3.Angle(spin, ship.transform.rotation * Vector3.right) < 90);
 		Assert.False(Shows("Tracking"));
+		Near(Vector3.zero, other.rigidbody.angularVelocity);
 	}
 
 	[Fact]

@@ -172,12 +172,13 @@ namespace UnityEngine {
 			while(events.TryDequeue(out e)) e();
 		}
 
-		/// <summary>Clones the prefab, gives it a new view owned by this peer in that group, then OnNetworkInstantiate.</summary>
+		/// <summary>Clones the prefab, gives it a new view owned by this peer in that group, buffered, then OnNetworkInstantiate.</summary>
 		public static Object Instantiate(Object prefab, Vector3 position, Quaternion rotation, int group) {
 			GameObject clone = (GameObject)Object.Instantiate(prefab, position, rotation);
 			NetworkView view = clone.networkView;
 			view.viewID = AllocateViewID();
 			view.group = group;
+			buffered.Add(new KeyValuePair<NetworkView, string>(view, "Instantiate"));
 			Engine.Deliver(new List<GameObject> { clone }, "OnNetworkInstantiate", new NetworkMessageInfo(), SendMessageOptions.DontRequireReceiver);
 			return clone;
 		}
@@ -198,6 +199,8 @@ namespace UnityEngine {
 		/// <summary>Drops the buffered calls of that player's views.</summary>
 		public static void RemoveRPCs(NetworkPlayer playerID) { buffered.RemoveAll(c => c.Key == null || c.Key.owner == playerID); }
 		public static void RemoveRPCs(NetworkPlayer playerID, int group) { buffered.RemoveAll(c => c.Key == null || (c.Key.owner == playerID && c.Key.group == group)); }
+		/// <summary>Drops the buffered calls of the views with that ID (scene views all share the unassigned one here).</summary>
+		public static void RemoveRPCs(NetworkViewID viewID) { buffered.RemoveAll(c => c.Key == null || c.Key.viewID == viewID); }
 
 		/// <summary>NAT is not tested here.</summary>
 		public static ConnectionTesterStatus TestConnection() { return ConnectionTesterStatus.Undetermined; }
