@@ -53,6 +53,13 @@ public class RadarGui : MonoBehaviour {
 		float theG;
 		float theB;
 		float theR;
+		// Radar disc is 200 px wide, centred 150 px from the bottom-left corner.
+		Vector2 playerCenter = new Vector2(150, Screen.height - 150);
+		
+		
+		Rect Background = new Rect(playerCenter.x - 100, playerCenter.y - 100, 200, 200);
+		GUI.Box(Background, RadarTex);
+		
 		foreach(GameObject target in targets)
 		{
 			bool checkWarn = false;
@@ -133,10 +140,16 @@ public class RadarGui : MonoBehaviour {
 					Rect IncomingDisplay = new Rect(temp.x - 30, temp.y - 55, 100, 30);
 					GUI.Label(IncomingDisplay, "INCOMING FIRE");
 				}
+				else
+				{
+					Rect NameDisplay = new Rect(temp.x - 30, temp.y - 55, 60, 30);
+					GUI.Label(NameDisplay, target.GetComponent<PlayerController>().GetName());
+				}
 				
 			}
 			else
 			{
+				temp = ScreenCoords(temp);
 				Rect NameDisplay = new Rect(temp.x - 30, temp.y - 55, 60, 30);
 				GUI.Label(NameDisplay, target.GetComponent<PlayerController>().GetName());
 			}
@@ -147,12 +160,6 @@ public class RadarGui : MonoBehaviour {
 			GUI.color = white;
 			
 			Vector3 temp2 = transform.InverseTransformPoint(target.transform.position);
-			// Radar disc is 200 px wide, centred 150 px from the bottom-left corner.
-			Vector2 playerCenter = new Vector2(150, Screen.height - 150);
-			
-			
-			Rect Background = new Rect(playerCenter.x - 100, playerCenter.y - 100, 200, 200);
-			GUI.Box(Background, RadarTex);
 			
 			// Only targets ahead of this transform show on the radar.
 			if(temp2.z > 0)

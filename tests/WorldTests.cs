@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -63,6 +64,26 @@ public class WorldTests : Play {
 		other.transform.position = eye.position + eye.forward * 20;
 		Frames(1);
 		Assert.Equal(0.5f, Drawn("TargetTex").color.a, 3);
+		Other("Cid", eye.position + eye.forward * 50, Quaternion.identity);
+		Frames(1);
+		// One radar disc, under both dots.
+		Assert.Single(GUI.drawn, c => c.text == "RadarTex");
+		Assert.Equal(2, GUI.drawn.FindAll(c => c.text == "RadarTarget").Count);
+		Assert.True(GUI.drawn.FindIndex(c => c.text == "RadarTex") < GUI.drawn.FindIndex(c => c.text == "RadarTarget"));
+	}
+
+	[Fact]
+	public void ADeathDropsOnlyTheDeadObjectsBufferedCalls() {
+		GameObject ship = Host("Ace");
+		GameObject rock = (GameObject)Network.Instantiate(Scene.asteroid, new Vector3(0, -500, 0), Quaternion.identity, 0);
+		Scene.target.SendMessage("Damage", new HelperClasses.BeamHelper { damage = 100 });
+		ship.SendMessage("Damage", new HelperClasses.BeamHelper { damage = 30 });
+		Frames(2);
+		Assert.True(Scene.target == null && ship == null);
+		List<KeyValuePair<NetworkView, string>> calls = (List<KeyValuePair<NetworkView, string>>)typeof(Network).GetField("buffered", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		// The field's 100 asteroids and the rock in the Target's group keep their spawns for late joiners.
+		Assert.Equal(101, calls.Count);
+		Assert.Contains(calls, c => c.Key == rock.networkView);
 	}
 
 	[Fact]
