@@ -24,6 +24,7 @@ public class NetworkControl : MonoBehaviour {
 		chatColour.r = PlayerPrefs.GetFloat("ChatColourR");
 		chatColour.g = PlayerPrefs.GetFloat("ChatColourG");
 		chatColour.b = PlayerPrefs.GetFloat("ChatColourB");
+		chatColour.a = 1;
 		if(name != "")
 		{
 			PlayerName = name;

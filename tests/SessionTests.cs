@@ -28,6 +28,7 @@ public class SessionTests : Play {
 	[Fact]
 	public void NameAndColourAreStoredAndShownAtTheNextStart() {
 		Frames(1);
+		Assert.Equal(1, GUI.drawn.Find(c => c.kind == "HorizontalSlider").color.a);
 		Input.Click(580, 110);
 		Frames(1);
 		Host("Ace");
