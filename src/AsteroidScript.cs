@@ -50,8 +50,8 @@ public class AsteroidScript : MonoBehaviour {
 	
 	private IEnumerator Die() {
 		// Destruction waits one physics step so forces applied this frame still run first.
-		yield return new WaitForFixedUpdate();
 		isDead = true;
+		yield return new WaitForFixedUpdate();
 		if(networkView.isMine) {
 			Network.Destroy(gameObject);
 			// Buffered RPCs for this owner and group are cleared so late joiners do not replay
