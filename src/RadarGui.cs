@@ -50,9 +50,9 @@ public class RadarGui : MonoBehaviour {
 		GameObject[] targets = GameObject.FindGameObjectsWithTag("Player");
 		
 		
-		float theG;
-		float theB;
 		float theR;
+		float theB;
+		float theG;
 		// Radar disc is 200 px wide, centred 150 px from the bottom-left corner.
 		Vector2 playerCenter = new Vector2(150, Screen.height - 150);
 		
@@ -72,14 +72,14 @@ public class RadarGui : MonoBehaviour {
 			}
 			if(checkWarn)
 			{
-				theG = 1.0f;
-				theR = (Mathf.Sin(Time.time * 3) + 1) / 2;
+				theR = 1.0f;
+				theG = (Mathf.Sin(Time.time * 3) + 1) / 2;
 				theB = (Mathf.Sin(Time.time * 3) + 1) / 2;
 			}
 			else
 			{
-				theG = 1;
 				theR = 1;
+				theG = 1;
 				theB = 1;
 			}
 			
@@ -90,8 +90,8 @@ public class RadarGui : MonoBehaviour {
 			// gives alpha 0.5. This expects FadeStart > FadeEnd.
 			if(temp.z >= FadeStart)
 			{
-				// For a threat, the first channel stays 1 and the other two pulse between 0 and 1.
-				Color SquareColor = new Color(theG, theR, theB, 1);
+				// For a threat, red stays 1 and green and blue pulse between 0 and 1.
+				Color SquareColor = new Color(theR, theG, theB, 1);
 				GUI.color = SquareColor;
 			
 			
@@ -122,7 +122,7 @@ public class RadarGui : MonoBehaviour {
 			{
 				
 				float percent = (temp.z - FadeEnd) / (FadeStart - FadeEnd);
-				Color SquareColor = new Color(theG, theR, theB, percent);
+				Color SquareColor = new Color(theR, theG, theB, percent);
 				GUI.color = SquareColor;
 
 				temp = ScreenCoords(temp);
