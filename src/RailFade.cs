@@ -54,7 +54,7 @@ public class RailFade : MonoBehaviour {
 		int count = 0;
 		
 		foreach(RaycastHit point in hitted) {
-			if(point.collider.attachedRigidbody && !hitPlayers && point.collider.attachedRigidbody.gameObject.GetComponent<PlayerController>() != null && !hitPlayers) continue;
+			if(point.collider.attachedRigidbody && !hitPlayers && point.collider.attachedRigidbody.gameObject.GetComponent<PlayerController>() != null) continue;
 			
 			if(point.collider.isTrigger) {
 				point.collider.SendMessageUpwards("AddShotWarning",info.shooter, SendMessageOptions.DontRequireReceiver);
@@ -88,8 +88,8 @@ public class RailFade : MonoBehaviour {
 				// render it
 				if(count == penetration) {
 					render.SetPosition(1,new Vector3(0,0,-point.distance));
-					Vector2 offs = new Vector2(500*(point.distance/2000.0f),1);
-					render.material.SetTextureScale("_MainTex",offs);
+					Vector2 tScale = new Vector2(500*(point.distance/2000.0f),1);
+					render.material.SetTextureScale("_MainTex",tScale);
 				}
 			}
 		}
